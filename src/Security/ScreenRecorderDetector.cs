@@ -632,7 +632,7 @@ namespace BridaNix.Security
 
                         if (ProhibitedRecorders.TryGetValue(normalizedName, out string? friendlyName))
                         {
-                            return (true, normalizedName, friendlyName, p.Id);
+                            return (true, friendlyName, normalizedName, p.Id);
                         }
                     }
                     catch { }
