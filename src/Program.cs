@@ -22,12 +22,12 @@ namespace BridaNix
             var result = ScreenRecorderDetector.ScanRunningProcesses();
             if (result.found)
             {
-                Program.Log($"Prohibited tool detected: {result.friendlyName} ({result.processName}, PID {result.pid}). Terminating session.");
+                Log($"Prohibited tool detected: {result.friendlyName} ({result.processName}, PID {result.pid}). Terminating session.");
                 await ScreenRecorderDetector.SendDiscordAlertAsync(result.friendlyName, result.processName, result.pid, student);
                 return 1;
             }
 
-            Program.Log("No prohibited tool found.");
+            Log("No prohibited tool found.");
             return 0;
         }
     }
